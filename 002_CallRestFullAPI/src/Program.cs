@@ -69,8 +69,8 @@ namespace CallRestFullAPI
                             // non-empty value is sent as the literal body text.
                             if (!File.Exists(args[5]))
                             {
-                                // Writing to the request stream starts the send, so ContentType,
-                                // Method and headers must be set before this.
+                                // ContentType, Method and headers are set before the body is written
+                                // and kept after it: they may go out only at GetResponse().
                                 using (StreamWriter streamWriter = new StreamWriter(request.GetRequestStream()))
                                 {
                                     string jsonBody = args[5];
@@ -100,7 +100,6 @@ namespace CallRestFullAPI
                             // The protocol settings are process-wide and apply to connections
                             // opened after this point.
                             ServicePointManager.Expect100Continue = true;
-                            request.ContentType = "";
                             // Non-success status codes throw a WebException here and are caught by
                             // the inner handler, so the outer handler's reply-body printing does
                             // not apply to POST.
@@ -185,7 +184,7 @@ namespace CallRestFullAPI
                                 if (Convert.ToString(args[4]) == "1")
                                 {
 
-                                    Console.WriteLine("Header:" + response.Headers + Environment.NewLine + "Body:" + response.Content);
+                                    Console.WriteLine("Header:" + string.Join(Environment.NewLine, response.Headers) + Environment.NewLine + "Body:" + response.Content);
                                 }
                                 else
                                 {
