@@ -49,6 +49,10 @@ namespace CallRestFullAPI
                     if (args[1].ToLower().Trim() == "post")
                     {
                         File.AppendAllText("log.txt", "Post");
+                        ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                        // The protocol settings are process-wide and apply to connections
+                        // opened after this point.
+                        ServicePointManager.Expect100Continue = true;
                         //Create Request Object
                         var request = (HttpWebRequest)WebRequest.Create(args[0]);
                         //Assign HTTP Method
@@ -96,10 +100,6 @@ namespace CallRestFullAPI
                         try
                         {
                             //Read Response
-                            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                            // The protocol settings are process-wide and apply to connections
-                            // opened after this point.
-                            ServicePointManager.Expect100Continue = true;
                             // Non-success status codes throw a WebException here and are caught by
                             // the inner handler, so the outer handler's reply-body printing does
                             // not apply to POST.
