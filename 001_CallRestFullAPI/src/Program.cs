@@ -59,16 +59,16 @@ namespace CallRestFullAPI
                     System.IO.File.AppendAllText("log.txt", response.Content);
                 }
             } catch (WebException ex) {
-                System.IO.File.AppendAllText("log1.txt", ex.Message.ToString());
+                System.IO.File.AppendAllText("log1.txt", ex.Message);
                 using (Stream stream = ex.Response.GetResponseStream()) {
                     using (StreamReader reader = new StreamReader(stream)) {
                         Console.WriteLine(reader.ReadToEnd());
-                        System.IO.File.AppendAllText("log2.txt", ex.Message.ToString());
+                        System.IO.File.AppendAllText("log2.txt", ex.Message);
                     }
                 }
             } catch (Exception ex) {
-                Console.WriteLine(ex.Message.ToString());
-                System.IO.File.AppendAllText("log3.txt", ex.Message.ToString());
+                Console.WriteLine(ex.Message);
+                System.IO.File.AppendAllText("log3.txt", ex.Message);
             }
         }
     }

@@ -133,10 +133,10 @@ namespace CallRestFullAPI
 
                             }
                         }
-                        catch (Exception ert)
+                        catch (Exception ex)
                         {
-                            File.AppendAllText("log.txt", ert.Message.ToString());
-                            Console.WriteLine(ert.Message.ToString());
+                            File.AppendAllText("log.txt", ex.Message);
+                            Console.WriteLine(ex.Message);
                         }
                     }
                     else if (args[1].ToLower().Trim() == "get")
@@ -224,8 +224,8 @@ namespace CallRestFullAPI
                 // failure, so only the message is available.
                 if (ex.Response == null)
                 {
-                    Console.WriteLine(ex.Message.ToString());
-                    File.AppendAllText("log2.txt", noout + ex.Message.ToString());
+                    Console.WriteLine(ex.Message);
+                    File.AppendAllText("log2.txt", noout + ex.Message);
                     return;
                 }
 
@@ -235,14 +235,14 @@ namespace CallRestFullAPI
                 using (StreamReader reader = new StreamReader(stream))
                 {
                     Console.WriteLine(reader.ReadToEnd());
-                    File.AppendAllText("log2.txt", noout + ex.Message.ToString());
+                    File.AppendAllText("log2.txt", noout + ex.Message);
                 }
             }
             catch (Exception ex)
             {
 
-                Console.WriteLine(ex.Message.ToString());
-                File.AppendAllText("log3.txt", noout + ex.Message.ToString());
+                Console.WriteLine(ex.Message);
+                File.AppendAllText("log3.txt", noout + ex.Message);
             }
         }
     }
