@@ -114,7 +114,7 @@ namespace CallRestFullAPI
                                 // index 4 in the short GET layout below.
                                 if (args.Length > 6)
                                 {
-                                    if (Convert.ToString(args[6]) == "1")
+                                    if (args[6] == "1")
                                     {
 
                                         Console.WriteLine("Header:" + response.Headers + Environment.NewLine + "Body:" + result);
@@ -142,7 +142,7 @@ namespace CallRestFullAPI
                     else if (args[1].ToLower().Trim() == "get")
                     {
                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                        string responseString = new WebClient().DownloadString(Convert.ToString(args[0]));
+                        string responseString = new WebClient().DownloadString(args[0]);
                         Console.WriteLine(responseString);
                         File.AppendAllText("log.txt", responseString);
                     }
@@ -167,21 +167,21 @@ namespace CallRestFullAPI
                             noout++;
                             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
-                            var client = new RestClient(Convert.ToString(args[0]));
+                            var client = new RestClient(args[0]);
                             // -1 disables RestSharp's own timeout for this client.
                             client.Timeout = -1;
-                            var request1 = new RestRequest(Method.GET);
+                            var request = new RestRequest(Method.GET);
 
-                            request1.AddHeader(Convert.ToString(args[2]), Convert.ToString(args[3]));
+                            request.AddHeader(args[2], args[3]);
                             // RestSharp reports transport failures in the response instead of
                             // throwing, so those fail silently here with empty content.
-                            IRestResponse response = client.Execute(request1);
+                            IRestResponse response = client.Execute(request);
                             if (args.Length > 4)
                             {
                                 noout++;
                                 // "1" prints reply headers and body; any other value prints only
                                 // the body and also logs it.
-                                if (Convert.ToString(args[4]) == "1")
+                                if (args[4] == "1")
                                 {
 
                                     Console.WriteLine("Header:" + string.Join(Environment.NewLine, response.Headers) + Environment.NewLine + "Body:" + response.Content);
@@ -206,7 +206,7 @@ namespace CallRestFullAPI
                     {
 
                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                        string responseString = new WebClient().DownloadString(Convert.ToString(args[0]));
+                        string responseString = new WebClient().DownloadString(args[0]);
                         File.AppendAllText("log6.txt", responseString);
                         Console.WriteLine(responseString);
                     }
