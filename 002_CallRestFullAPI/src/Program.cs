@@ -77,8 +77,7 @@ namespace CallRestFullAPI
                                 // and kept after it: they may go out only at GetResponse().
                                 using (StreamWriter streamWriter = new StreamWriter(request.GetRequestStream()))
                                 {
-                                    string jsonBody = args[5];
-                                    streamWriter.Write(jsonBody);
+                                    streamWriter.Write(args[5]);
                                     streamWriter.Flush();
                                     streamWriter.Close();
                                 }
@@ -89,8 +88,7 @@ namespace CallRestFullAPI
                                 string dat = File.ReadAllText(args[5]);
                                 using (StreamWriter streamWriter = new StreamWriter(request.GetRequestStream()))
                                 {
-                                    string jsonBody = dat;
-                                    streamWriter.Write(jsonBody);
+                                    streamWriter.Write(dat);
                                     streamWriter.Flush();
                                     streamWriter.Close();
                                 }
